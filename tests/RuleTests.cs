@@ -1,0 +1,37 @@
+using UnityEngine;
+using Xunit;
+
+// The engine stand-in keeps its state in statics, so no two tests may run at once.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public class RuleTests
+{
+    [Fact]
+    public void TimerCountsDownOnScaledTimeAndReadsFalseWhenFinished()
+    {
+        Assert.False(new Timer(-1));
+        Assert.False((Timer)null);
+        Assert.Equal(1f, new Timer(0).progress);
+
+        var timer = new Timer(1);
+        Assert.True(timer);
+        Time.timeScale = 5;
+        Engine.RunFrame(0.1f);
+        Time.timeScale = 1;
+        Assert.Equal(0.5f, timer.progress, 3);
+        Assert.Equal(0.5f, timer.remaining, 3);
+        Engine.RunFrame(2);
+        Assert.False(timer);
+        Assert.Equal(1f, timer.progress);
+        Assert.Equal(0f, timer.remaining);
+    }
+
+    [Fact]
+    public void HsvHuesGiveTheirPrimariesAndGreys()
+    {
+        Assert.Equal(new Color(1, 0, 0), HSVColor.ColorFromHSV(0, 1, 1));
+        Assert.Equal(new Color(0, 1, 0), HSVColor.ColorFromHSV(120, 1, 1));
+        Assert.Equal(new Color(0, 0, 1), HSVColor.ColorFromHSV(240, 1, 1));
+        Assert.Equal(new Color(1, 0, 0), HSVColor.ColorFromHSV(360, 1, 1));
+    }
+}
