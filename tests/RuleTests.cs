@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -33,5 +35,23 @@ public class RuleTests
         Assert.Equal(new Color(0, 1, 0), HSVColor.ColorFromHSV(120, 1, 1));
         Assert.Equal(new Color(0, 0, 1), HSVColor.ColorFromHSV(240, 1, 1));
         Assert.Equal(new Color(1, 0, 0), HSVColor.ColorFromHSV(360, 1, 1));
+    }
+
+    [Fact]
+    public void UnknownTrackOrSoundPrintsAWarning()
+    {
+        var output = new StringWriter();
+        var console = Console.Out;
+        Console.SetOut(output);
+        var gameObject = new GameObject();
+        gameObject.SetActive(false);
+        gameObject.AddComponent<MusicSystem>().music = new MusicSystem.MusicItem[0];
+        gameObject.AddComponent<SoundSystem>().sounds = new SoundSystem.SoundItem[0];
+        gameObject.SetActive(true);
+        gameObject.GetComponent<SoundSystem>().Play("Nope");
+        Console.SetOut(console);
+        UnityEngine.Object.Destroy(gameObject);
+        Assert.Contains("Warning: Cannot find music item 'Menu'", output.ToString());
+        Assert.Contains("Warning: Cannot play sound 'Nope'", output.ToString());
     }
 }
