@@ -161,8 +161,7 @@ public class Book : MonoBehaviour
             }
             case BookState.CLOSING:
             {
-                // This uses openingCurve as well; closingCurve is never read.
-                var f = openingCurve.Evaluate(actionTimer.progress);
+                var f = closingCurve.Evaluate(actionTimer.progress);
                 coverFront.rotation = Quaternion.Lerp(coverOpenTransform.rotation, coverClosedTransform.rotation, f);
                 bookCamera.transform.position = Vector3.Lerp(cameraOpenTransform.position, cameraClosedTransform.position, f);
                 bookCamera.transform.rotation = Quaternion.Lerp(cameraOpenTransform.rotation, cameraClosedTransform.rotation, f);

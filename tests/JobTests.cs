@@ -54,6 +54,10 @@ public class JobTests
         Assert.Contains("BookState: NORMAL", s[4]);
         Assert.Contains("BookState: CLOSING", s[5]);
         Assert.Contains("Speaker: Menu once", s[5]);
+        // 15 frames into the 1 s close: closingCurve, a straight line, gives 0.25 of the way from
+        // open (0, ±1, 0, 0) to closed (0, 0, 0, ±1); openingCurve would give 0.1.
+        var cover = Shown(s[7]);
+        Assert.Equal(0.25f, Math.Abs(cover[6]) / (Math.Abs(cover[4]) + Math.Abs(cover[6])), 0.01);
         Assert.Contains("BookState: CLOSED", s[8]);
         Assert.Contains("Page 1: active False", s[9]);
     }
@@ -140,8 +144,8 @@ public class JobTests
         var watcher = Shown(s[17]);
         var facing = new UnityEngine.Quaternion(watcher[3], watcher[4], watcher[5], watcher[6]) * UnityEngine.Vector3.forward;
         var toBouncer = System.Numerics.Vector3.Normalize(new System.Numerics.Vector3(bouncers[1][0] - watcher[0], bouncers[1][1] - watcher[1], bouncers[1][2] - watcher[2]));
-        Assert.Equal(toBouncer.X, facing.x, 2);
-        Assert.Equal(toBouncer.Y, facing.y, 2);
-        Assert.Equal(toBouncer.Z, facing.z, 2);
+        Assert.Equal(toBouncer.X, facing.x, 0.01);
+        Assert.Equal(toBouncer.Y, facing.y, 0.01);
+        Assert.Equal(toBouncer.Z, facing.z, 0.01);
     }
 }
