@@ -142,7 +142,7 @@ public class JobTests
         Assert.NotEqual(bouncers[0].Take(3), bouncers[1].Take(3));
         Assert.All(bouncers, b => Assert.True(Math.Abs(b[0] - 200) <= 0.2f && Math.Abs(b[1]) <= 0.2f && Math.Abs(b[2] - 1) <= 0.2f));
         var watcher = Shown(s[17]);
-        var facing = new UnityEngine.Quaternion(watcher[3], watcher[4], watcher[5], watcher[6]) * UnityEngine.Vector3.forward;
+        var facing = new UnityEngine.Quaternion(watcher[3], watcher[4], watcher[5], watcher[6]) * new UnityEngine.Vector3(0, 0, 1);
         var toBouncer = System.Numerics.Vector3.Normalize(new System.Numerics.Vector3(bouncers[1][0] - watcher[0], bouncers[1][1] - watcher[1], bouncers[1][2] - watcher[2]));
         Assert.Equal(toBouncer.X, facing.x, 0.01);
         Assert.Equal(toBouncer.Y, facing.y, 0.01);

@@ -29,7 +29,6 @@ namespace UnityEngine
         public static readonly Vector3 zero = new Vector3(0, 0, 0);
         public static readonly Vector3 one = new Vector3(1, 1, 1);
         public static readonly Vector3 right = new Vector3(1, 0, 0);
-        public static readonly Vector3 forward = new Vector3(0, 0, 1);
 
         public Vector3(float x, float y, float z)
         {
