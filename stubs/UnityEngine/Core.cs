@@ -62,9 +62,10 @@ namespace UnityEngine
         /// </summary>
         internal void Refresh()
         {
+            var active = this.activeInHierarchy;
             foreach (var behaviour in this.components.OfType<MonoBehaviour>().ToList())
             {
-                behaviour.Refresh(this.activeInHierarchy);
+                behaviour.Refresh(active);
             }
             foreach (Transform child in this.transform)
             {

@@ -63,8 +63,10 @@ namespace UnityEngine
                 var origin = (inverse * (ray.origin - box.transform.position)).n - box.center.n;
                 var direction = (inverse * ray.direction).n;
                 var half = box.size.n / 2;
-                var near = N.Vector3.Min((-half - origin) / direction, (half - origin) / direction);
-                var far = N.Vector3.Max((-half - origin) / direction, (half - origin) / direction);
+                var low = (-half - origin) / direction;
+                var high = (half - origin) / direction;
+                var near = N.Vector3.Min(low, high);
+                var far = N.Vector3.Max(low, high);
                 var enter = Math.Max(near.X, Math.Max(near.Y, near.Z));
                 if (enter > Math.Min(far.X, Math.Min(far.Y, far.Z)) || enter < 0 || enter >= hitInfo.distance)
                 {
