@@ -29,7 +29,7 @@ public class RuleTests
     }
 
     [Fact]
-    public void HsvHuesGiveTheirPrimariesAndGreys()
+    public void HsvHuesGiveTheirPrimariesAndWrapAt360()
     {
         Assert.Equal(new Color(1, 0, 0), HSVColor.ColorFromHSV(0, 1, 1));
         Assert.Equal(new Color(0, 1, 0), HSVColor.ColorFromHSV(120, 1, 1));
