@@ -207,14 +207,14 @@ public static class Program
         return new MusicSystem.MusicItem
         {
             name = name,
-            once = new MusicSystem.TimedAudio { time = onceTime, audioClip = new AudioClip { name = name + " once" } },
-            loop = new MusicSystem.TimedAudio { time = loopTime, audioClip = new AudioClip { name = name + " loop" } },
+            once = new MusicSystem.TimedAudio { time = onceTime, audioClip = new AudioClip { name = name + " once", length = onceTime } },
+            loop = new MusicSystem.TimedAudio { time = loopTime, audioClip = new AudioClip { name = name + " loop", length = loopTime } },
         };
     }
 
     private static SoundSystem.SoundItem Sound(string name, params string[] clipNames)
     {
-        return new SoundSystem.SoundItem { name = name, audioClip = clipNames.Select(c => new AudioClip { name = c }).ToArray() };
+        return new SoundSystem.SoundItem { name = name, audioClip = clipNames.Select(c => new AudioClip { name = c, length = 0.5f }).ToArray() };
     }
 
     /// <summary>

@@ -28,10 +28,14 @@ public class SoundSystem : MonoBehaviour
             // The numbered name keeps each new source apart in the hierarchy.
             var go = new GameObject((++playCount).ToString("000") + " - " + name);
             var source = go.AddComponent<AudioSource>();
-            source.PlayOneShot(soundItem.GetRandomAudioClip());
+            var clip = soundItem.GetRandomAudioClip();
+            source.PlayOneShot(clip);
             source.transform.parent = transform;
             source.transform.localPosition = Vector3.zero;
             source.transform.localRotation = Quaternion.identity;
+            // The source goes when its clip ends; at pitch 1 the clip takes real time, and the delay
+            // counts game time, which timeScale speeds up.
+            Destroy(go, clip.length * Time.timeScale);
         }
         else
         {

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -35,6 +36,24 @@ public class RuleTests
         Assert.Equal(new Color(0, 1, 0), HSVColor.ColorFromHSV(120, 1, 1));
         Assert.Equal(new Color(0, 0, 1), HSVColor.ColorFromHSV(240, 1, 1));
         Assert.Equal(new Color(1, 0, 0), HSVColor.ColorFromHSV(360, 1, 1));
+    }
+
+    [Fact]
+    public void PlayedSoundsLeaveWhenTheirClipsEndInRealTime()
+    {
+        var gameObject = new GameObject();
+        var sounds = gameObject.AddComponent<SoundSystem>();
+        sounds.sounds = new[] { new SoundSystem.SoundItem { name = "Tap", audioClip = new[] { new AudioClip { name = "Tap", length = 0.5f } } } };
+        // At 5x a 0.5 s clip, played at pitch 1, still lasts 0.5 s of real time: 2.5 s of game time.
+        Time.timeScale = 5;
+        sounds.Play("Tap");
+        sounds.Play("Tap");
+        Engine.RunFrame(0.4f);
+        Assert.Equal(2, gameObject.transform.Cast<Transform>().Count());
+        Engine.RunFrame(0.2f);
+        Time.timeScale = 1;
+        Assert.Empty(gameObject.transform);
+        UnityEngine.Object.Destroy(gameObject);
     }
 
     [Fact]

@@ -25,6 +25,11 @@ namespace UnityEngine
                 gameObject.transform.parent = null;
             }
         }
+
+        /// <summary>
+        /// A delayed destroy happens at the end of the first frame whose scaled time reaches it.
+        /// </summary>
+        public static void Destroy(Object obj, float t) => Engine.destroying.Add((Time.time + t, obj));
     }
 
     public class GameObject : Object
@@ -189,10 +194,11 @@ namespace UnityEngine
     public static class Engine
     {
         private static readonly List<IEnumerator> coroutines = new List<IEnumerator>();
+        internal static readonly List<(float time, Object obj)> destroying = new List<(float time, Object obj)>();
 
         /// <summary>
         /// Advances time by the step times timeScale, calls Start where due and Update on the active
-        /// behaviours, then resumes the coroutines that yielded in an earlier frame.
+        /// behaviours, resumes the coroutines that yielded in an earlier frame, then destroys what is due.
         /// </summary>
         public static void RunFrame(float step)
         {
@@ -215,6 +221,11 @@ namespace UnityEngine
             foreach (var routine in resuming.Where(r => !r.MoveNext()))
             {
                 coroutines.Remove(routine);
+            }
+            foreach (var due in destroying.Where(d => d.time <= Time.time).ToList())
+            {
+                destroying.Remove(due);
+                Object.Destroy(due.obj);
             }
             Input.EndFrame();
         }

@@ -105,6 +105,7 @@ namespace UnityEngine
 
     public class AudioClip : Object
     {
+        public float length;
     }
 
     public class AudioSource : Component
