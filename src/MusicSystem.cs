@@ -44,6 +44,8 @@ public class MusicSystem : MonoBehaviour
             }
             var go = new GameObject(name + " " + playCount.ToString("00"));
             var source = go.AddComponent<AudioSource>();
+            // Sources of parts whose clips have ended are destroyed, and read as null.
+            sources.RemoveAll(s => s == null);
             sources.Add(source);
             // Pitch follows timeScale, so the music keeps pace with the faster debug speed.
             source.pitch = Time.timeScale;
@@ -51,6 +53,8 @@ public class MusicSystem : MonoBehaviour
             source.transform.parent = ms.transform;
             source.transform.localPosition = Vector3.zero;
             source.transform.localRotation = Quaternion.identity;
+            // With pitch at timeScale, the clip ends after its length in game time.
+            Destroy(go, timedAudio.audioClip.length);
         }
 
         public void Reset()
@@ -59,7 +63,7 @@ public class MusicSystem : MonoBehaviour
             // A negative duration makes the timer already finished, so Update starts the track's
             // intro at once.
             this.isPlaying = new Timer(-1);
-            foreach (var source in this.sources)
+            foreach (var source in this.sources.Where(s => s != null))
             {
                 Destroy(source.gameObject);
             }

@@ -13,6 +13,15 @@ namespace UnityEngine
     public class Object
     {
         public virtual string name { get; set; }
+        internal virtual bool destroyed => false;
+
+        /// <summary>
+        /// A destroyed object reads as null, as the engine's objects do.
+        /// </summary>
+        public static bool operator ==(Object a, Object b) => ReferenceEquals(a, b) || (a is null || a.destroyed) && (b is null || b.destroyed);
+        public static bool operator !=(Object a, Object b) => !(a == b);
+        public override bool Equals(object other) => base.Equals(other);
+        public override int GetHashCode() => base.GetHashCode();
 
         /// <summary>
         /// A destroyed GameObject leaves the loop, the searches and its parent at once.
@@ -42,6 +51,7 @@ namespace UnityEngine
         public int layer;
         public bool activeSelf { get; private set; } = true;
         public Transform transform { get; }
+        internal override bool destroyed => !all.Contains(this);
 
         public GameObject(string name = "New Game Object")
         {
@@ -95,6 +105,7 @@ namespace UnityEngine
     {
         public GameObject gameObject { get; internal set; }
         public Transform transform => this.gameObject.transform;
+        internal override bool destroyed => this.gameObject.destroyed;
 
         public override string name
         {
