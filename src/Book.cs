@@ -328,7 +328,6 @@ public class Book : MonoBehaviour
         var pageIndex = this.currentPageIndex >= 0 && this.currentPageIndex < this.pages.Count
             ? currentPageIndex
             : -1;
-        var page = pageIndex == -1 ? null : this.pages[pageIndex];
-        return page;
+        return pageIndex == -1 ? null : this.pages[pageIndex];
     }
 }
